@@ -1,0 +1,8 @@
+namespace LogAnalyzerUI
+{
+    internal enum Status
+    {
+        Loading,
+        Ready,
+    }
+}
