@@ -228,11 +228,11 @@ namespace LogAnalyzerUI
                 while ((line = reader.ReadLine()) != null)
                 {
                     var entries = _logParser.ParseSingleLine(line, filepath);
-                    if (entries.FirstOrDefault()?.LogLevel == LogLevel.Warning)
+                    if (entries.FirstOrDefault()?.LogLevel == LogLevel.WARN)
                     {
                         _warningCount++;
                     }
-                    else if (entries.FirstOrDefault()?.LogLevel == LogLevel.Error)
+                    else if (entries.FirstOrDefault()?.LogLevel == LogLevel.ERROR)
                     {
                         _errorCount++;
                     }
@@ -255,6 +255,7 @@ namespace LogAnalyzerUI
         internal void PopulateRules()
         {
             _ruleFileList = Directory.GetFiles(this._folderLocation, "*.json");
+            _rules.Clear();
 
             foreach (var rule in _ruleFileList)
             {
