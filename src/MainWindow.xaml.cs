@@ -216,36 +216,30 @@ namespace LogAnalyzerUI
 
         private void ParseAndMatch()
         {
-            string line;
             var matchedExpressions = new List<MatchedExpression>();
             _errorCount = 0;
             _warningCount = 0;
             _totalCount = 0;
             foreach (var filepath in _logFileList)
             {
-                var reader = new StreamReader(filepath);
-                var i = 1;
-                while ((line = reader.ReadLine()) != null)
+                // Parse joins each continuation line, such as a stack trace, to the entry above it
+                // and numbers each entry by its line in the file. ReadLines closes the file, also
+                // when a line throws.
+                var entries = new List<LogEntry>();
+                _logParser.Parse(File.ReadLines(filepath), filepath, entries);
+                foreach (var entry in entries)
                 {
-                    var entries = _logParser.ParseSingleLine(line, filepath);
-                    if (entries.FirstOrDefault()?.LogLevel == LogLevel.WARN)
+                    if (entry.LogLevel == LogLevel.WARN)
                     {
                         _warningCount++;
                     }
-                    else if (entries.FirstOrDefault()?.LogLevel == LogLevel.ERROR)
+                    else if (entry.LogLevel == LogLevel.ERROR)
                     {
                         _errorCount++;
                     }
                     _totalCount++;
-                    if (entries.FirstOrDefault() != null)
-                    {
-                        entries.FirstOrDefault().LineNumber = i;
-                    }
-                    matchedExpressions.AddRange(_logEntryAnalyzer.AnalyzeLine(entries, _rules));
-                    i++;
                 }
-
-                reader.Close();
+                matchedExpressions.AddRange(_logEntryAnalyzer.AnalyzeLine(entries, _rules));
             }
 
             _logEntryAnalyzer.HandleSubRules(matchedExpressions);

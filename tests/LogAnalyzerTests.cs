@@ -38,7 +38,8 @@ namespace LogAnalyzer.Tests
         private const string SubRuleFile = @"{""schema"": ""1"", ""rules"": [
   {""RuleID"": ""3.1"", ""Name"": ""SqlTimeout"", ""Pattern"": ""server SQL\\d+"", ""PatternType"": ""Regex"", ""LogLevel"": ""ERROR"", ""Priority"": ""High"", ""Solution"": ""Restart SQL""},
   {""RuleID"": ""4"", ""Name"": ""Cache"", ""Pattern"": ""Cache miss"", ""PatternType"": ""Text"", ""LogLevel"": ""WARN"", ""Priority"": ""Low"", ""Solution"": ""Warm the cache""},
-  {""RuleID"": ""5"", ""Name"": ""Miss"", ""Pattern"": ""miss"", ""PatternType"": ""Text"", ""LogLevel"": ""ERROR"", ""Priority"": ""Low"", ""Solution"": ""Wrong level""}]}";
+  {""RuleID"": ""5"", ""Name"": ""Miss"", ""Pattern"": ""miss"", ""PatternType"": ""Text"", ""LogLevel"": ""ERROR"", ""Priority"": ""Low"", ""Solution"": ""Wrong level""},
+  {""RuleID"": ""6"", ""Name"": ""Open"", ""Pattern"": ""at Db.Connection.Open"", ""PatternType"": ""Text"", ""LogLevel"": ""ERROR"", ""Priority"": ""Medium"", ""Solution"": ""In the stack trace""}]}";
 
         private static List<Rule> LoadRules(string text)
         {
@@ -49,20 +50,13 @@ namespace LogAnalyzer.Tests
             return rules;
         }
 
-        // As MainWindow.ParseAndMatch does: each line parsed alone, numbered, matched, then sub-rules handled.
+        // As MainWindow.ParseAndMatch does: the file parsed whole, its entries matched, then sub-rules handled.
         private static List<MatchedExpression> ParseAndMatch(ILogEntryAnalyzer analyzer)
         {
             var rules = LoadRules(RuleFile).Concat(LoadRules(SubRuleFile)).ToList();
-            ILogParser parser = new LogParser();
-            var matches = new List<MatchedExpression>();
-            var i = 1;
-            foreach (var line in Log.Split('\n'))
-            {
-                var entries = parser.ParseSingleLine(line, "app.log");
-                if (entries.FirstOrDefault() != null) entries.First().LineNumber = i;
-                matches.AddRange(analyzer.AnalyzeLine(entries, rules));
-                i++;
-            }
+            var entries = new List<LogEntry>();
+            ((ILogParser)new LogParser()).Parse(Log.Split('\n'), "app.log", entries);
+            var matches = analyzer.AnalyzeLine(entries, rules);
             analyzer.HandleSubRules(matches);
             return matches;
         }
@@ -118,12 +112,13 @@ namespace LogAnalyzer.Tests
         public void AnalyzeLine_MatchesTextAndRegexOfSameLevel_AndSubRuleReplacesParent()
         {
             var matches = ParseAndMatch(new LogEntryAnalyzer());
-            Assert.Equal(new[] { "3.1", "4" }, matches.Select(m => m.RuleID));
+            Assert.Equal(new[] { "3.1", "6", "4" }, matches.Select(m => m.RuleID));
+            Assert.Equal(3, matches[2].LineNumber);
             var sub = matches[0];
             Assert.Equal(new object[] { "SqlTimeout", PriorityLevel.High, "Restart SQL", LogLevel.ERROR, "app.log", 1 },
                 new object[] { sub.Name, sub.Priority, sub.Solution, sub.LogLevel, sub.FilePath, sub.LineNumber });
             Assert.Equal(new DateTime(2019, 4, 25, 3, 1, 20, 547), sub.DateTime);
-            Assert.Equal("Timeout expired on server SQL01", sub.Message);
+            Assert.Equal("Timeout expired on server SQL01\n   at Db.Connection.Open()", sub.Message);
         }
 
         [Fact]
