@@ -161,6 +161,12 @@ namespace LogAnalyzerUI
                     _statusText = StatusText.Ready;
                     this.Dispatcher?.Invoke(() =>
                     {
+                        if (t.IsFaulted)
+                        {
+                            LoadingIcon.Visibility = Visibility.Hidden;
+                            MessageBox.Show("unable to analyze the log files: " + t.Exception?.GetBaseException().Message);
+                            return;
+                        }
                        FilterTab.IsEnabled = true;
                        LoadingIcon.Visibility = Visibility.Hidden;
                        MatchGrid.ItemsSource = _matchedExpressions;
