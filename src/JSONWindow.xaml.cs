@@ -43,7 +43,15 @@ namespace LogAnalyzerUI
             priority = PriorityBox.Text;
             solution = SolutionBox.Text;
 
-            CreateJSON();
+            try
+            {
+                CreateJSON();
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is ArgumentException || ex is NotSupportedException)
+            {
+                MessageBox.Show("unable to create the rule file: " + ex.Message);
+                return;
+            }
 
             // This runs only if CreateJSON did not throw. An I/O error or an empty name field
             // skips the confirmation, the field reset and the rule refresh.
