@@ -197,7 +197,14 @@ namespace LogAnalyzerUI
                 Arguments = arguments
             };
             process.StartInfo = info;
-            process.Start();
+            try
+            {
+                process.Start();
+            }
+            catch (System.ComponentModel.Win32Exception ex)
+            {
+                MessageBox.Show("unable to open the log file in Notepad++: " + ex.Message);
+            }
         }
         private void Clear_MatchList_Click(object sender, RoutedEventArgs e)
         {
