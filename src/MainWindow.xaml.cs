@@ -56,12 +56,12 @@ namespace LogAnalyzerUI
 
         private StatusText _statusText = StatusText.Loading;
 
-        public MainWindow(ILogParser logParser, ILogEntryAnalyzer logEntryAnalyzer, RuleHarvester rules)
+        public MainWindow(ILogParser logParser, ILogEntryAnalyzer logEntryAnalyzer, RuleHarvester ruleHarvester)
         {
             AutoUpdater.Start("http://rbsoft.org/updates/AutoUpdaterTest.xml");
             _logEntryAnalyzer = logEntryAnalyzer ?? throw new NullReferenceException(nameof(logEntryAnalyzer));
             _logParser = logParser ?? throw new NullReferenceException(nameof(logParser));
-            _ruleHarvester = rules ?? throw new NullReferenceException(nameof(rules));
+            _ruleHarvester = ruleHarvester ?? throw new NullReferenceException(nameof(ruleHarvester));
             InitializeComponent();
             ResizeMode = ResizeMode.NoResize;
         }
@@ -142,8 +142,8 @@ namespace LogAnalyzerUI
         {
             if (this._ruleFolderSelected)
             {
-                var jsnw = new JSONWindow(this._folderLocation, this);
-                jsnw.Show();
+                var jsonWindow = new JSONWindow(this._folderLocation, this);
+                jsonWindow.Show();
             }
         }
 
