@@ -163,9 +163,7 @@ namespace LogAnalyzerUI
         {
             List<LogEntry> newEntry = new List<LogEntry>();
             _filePath = filePath;
-            LogEntry _lineEntryList;
-            _lineEntryList = ParseLine(line);
-            newEntry.Add(_lineEntryList);
+            newEntry.Add(ParseLine(line));
             // A single line has no previous entry to join onto. Even if it is a continuation line,
             // it is returned on its own, or removed if its message is empty or starts with '-'.
             return CleanEntryList(newEntry);
@@ -191,9 +189,7 @@ namespace LogAnalyzerUI
             _filePath = filePath;
             // ToList forces the lazy Select to run here, while _filePath still holds this file's
             // path.
-            var tempEntryList = lines.Select(ParseLine);
-            var temp = CleanEntryList(tempEntryList.ToList());
-            entryList.AddRange(temp);
+            entryList.AddRange(CleanEntryList(lines.Select(ParseLine).ToList()));
         }
     }
 }

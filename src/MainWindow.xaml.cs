@@ -97,15 +97,14 @@ namespace LogAnalyzerUI
 
         internal void UpdateErrorsWarningText()
         {
-            LevelCounts levelCounts;
-            levelCounts = _logEntryAnalyzer.UpdateLogLevelCount(_entryList);
+            _logEntryAnalyzer.UpdateLogLevelCount(_entryList);
             NumErrorsTxb.Text = "# of Errors:";
             NumWarningTxb.Text = "# of Warnings:"; PerErrorsTxb.Text = "% Errors:"; 
             PerWarningTxb.Text = "% Warning:";
             NumErrorsTxb.Text += " " + _errorCount;
             NumWarningTxb.Text += " " + _warningCount;
-            PerErrorsTxb.Text += " " + ((double)_errorCount / (double)_totalCount *100);
-            PerWarningTxb.Text += " " + ((double)_warningCount / (double)_totalCount * 100);
+            PerErrorsTxb.Text += " " + ((double)_errorCount / _totalCount *100);
+            PerWarningTxb.Text += " " + ((double)_warningCount / _totalCount * 100);
         }
         
         private void SelectRuleDirBtn_Click(object sender, RoutedEventArgs e)

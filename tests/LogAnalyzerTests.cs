@@ -55,7 +55,7 @@ namespace LogAnalyzer.Tests
         {
             var rules = LoadRules(RuleFile).Concat(LoadRules(SubRuleFile)).ToList();
             var entries = new List<LogEntry>();
-            ((ILogParser)new LogParser()).Parse(Log.Split('\n'), "app.log", entries);
+            new LogParser().Parse(Log.Split('\n'), "app.log", entries);
             var matches = analyzer.AnalyzeLine(entries, rules);
             analyzer.HandleSubRules(matches);
             return matches;
