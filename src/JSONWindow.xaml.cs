@@ -53,8 +53,8 @@ namespace LogAnalyzerUI
                 return;
             }
 
-            // This runs only if CreateJSON did not throw. An I/O error or an empty name field
-            // skips the confirmation, the field reset and the rule refresh.
+            // This runs only if CreateJSON wrote the file. A file that can't be written skips the
+            // confirmation, the field reset and the rule refresh.
             RuleCreationLbl.Content = "Rule: " + ruleID + " was successfully created";
             RuleCreationLbl.Visibility = Visibility.Visible;
 

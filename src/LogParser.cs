@@ -113,7 +113,7 @@ namespace LogAnalyzerUI
             {
 
                 // This drops entries whose message is empty or starts with '-'. After a removal, i
-                // points at the following entry, which the merge check below then examines.
+                // points back at the entry before it, and the loop goes on with the entry after it.
                 if (rgPrePadding.Match(lineEntryList[i].Message).ToString() == "" || lineEntryList[i] == null)
                 {
                     lineEntryList.RemoveAt(i);
